@@ -1,0 +1,112 @@
+using Sharp.Domain.ViewModels;
+using Sharp.Infra.View;
+using Sharp.Infra.ViewModelHelpers;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace Sharp.Ui.View
+{
+    /// <summary>
+    /// Interaction logic for TextosView.xaml
+    /// </summary>
+    public partial class TextosView : UserControl
+    {
+        private CpuViewModel _cpuVm;
+
+        public TextosView()
+        {
+            InitializeComponent();
+            // Grouping is applied only to the initial source. The collections assigned in
+            // OnCatChanged get no grouping from this constructor.
+            CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(lv.ItemsSource);
+            if (view.GroupDescriptions.Count == 0)
+            {
+                PropertyGroupDescription groupDescription = new PropertyGroupDescription("Category");
+                view.GroupDescriptions.Add(groupDescription);
+            }
+
+
+            this.Loaded += OnLoaded;
+
+
+        }
+
+
+        void OnCatChanged()
+        {
+            CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(lv.ItemsSource);
+
+
+            // lvCat holds the strings "Produtos" and "Etapas". Any selection other than "Etapas"
+            // shows Produtos. SelectedItem must be non-null here.
+            if (lvCat.SelectedItem.ToString() == "Etapas")
+            {
+                lv.ItemsSource = _cpuVm.Cadastro.Etapas;
+            }
+            else
+            {
+                lv.ItemsSource = _cpuVm.Cadastro.Produtos;
+            }
+
+
+            // Selects the first row, which throws if the chosen list is empty.
+            lv.SelectedItem = lv.Items[0];
+        }
+
+        private void ButtonCat_Click(object sender, RoutedEventArgs e)
+        {
+            var btn = sender as Button;
+            // The button Content must equal "Produtos" or "Etapas" to pick a category.
+            lvCat.SelectedValue = btn.Content;
+        }
+
+        private void LvCat_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            OnCatChanged();
+
+        }
+
+        void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            _cpuVm = (DataContext as AppViewModel).SelectedCpuVm;
+            // This is set only on the item selected at load time.
+            _cpuVm.Cadastro.SelectedItem.RefreshEditor = LoadEditor;
+            var cad = _cpuVm.Cadastro;
+
+
+            lvCat.ItemsSource = new List<string> { "Produtos", "Etapas" };
+            // The handler is subscribed before SelectedIndex is set, so that assignment runs
+            // OnCatChanged and fills lv before LoadEditor.
+            lvCat.SelectionChanged += LvCat_SelectionChanged;
+
+            lvCat.SelectedIndex = 0;
+
+            LoadEditor();
+
+
+        }
+
+        private void LvCad_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            LoadEditor();
+        }
+
+        private void LoadEditor()
+        {
+            if (docCad != null)
+            {
+                AutoForm.LoadControls(docCad, ((IPropertiesEditables)_cpuVm.Cadastro.SelectedItem).GetPropertiesEditSettings(), lv);
+            }
+        }
+
+        private void ButtonVoltar_Click(object sender, RoutedEventArgs e)
+        {
+            App.SetNextView(App.View.Cpu);
+        }
+
+
+
+    }
+}
