@@ -17,10 +17,20 @@ namespace Sharp.Domain.ViewModels
         public List<CadastroItemViewModel> Produtos { get; }
         public List<CadastroItemViewModel> Etapas { get; }
 
+        /// <summary>
+        /// Never null: when the list drops its selection, as on a change of category, the last
+        /// item stays selected here.
+        /// </summary>
         public CadastroItemViewModel SelectedItem
         {
             get => _selectedItem;
-            set { _selectedItem = value; OnPropertyChanged(); }
+            set
+            {
+                if (value == null)
+                    return;
+                _selectedItem = value;
+                OnPropertyChanged();
+            }
         }
 
         public CadastroViewModel(Cpu model)

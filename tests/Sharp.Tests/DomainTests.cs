@@ -6,6 +6,7 @@ using Sharp.Infra.Services.Services;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using UsbCpu;
 using Xunit;
 
@@ -137,6 +138,8 @@ namespace Sharp.Tests
             Assert.True(cpu.Model.Params.VolumePorKg);
             Assert.Equal("Enxague", cpu.Model.Etapas[1]);
             Assert.Equal("Produtos", cpu.Cadastro.SelectedItem.Category);
+            cpu.Cadastro.SelectedItem = null;
+            Assert.Same(cpu.Cadastro.Produtos[0], cpu.Cadastro.SelectedItem);
         }
 
         [Fact]
@@ -176,7 +179,7 @@ namespace Sharp.Tests
         }
 
         [Fact]
-        public void AnUnpluggedCpuLeavesNothingSelectedAndDisconnected()
+        public async Task AnUnpluggedCpuLeavesNothingSelectedAndDisconnected()
         {
             var device = new UsbCpuDevice("Sharp 01", "<Cpu/>");
             var vm = App(device);
@@ -192,7 +195,7 @@ namespace Sharp.Tests
             Assert.False(vm.SendToConnectedCpu.CanExecute(null));
             Assert.Equal(1, disconnected);
 
-            vm.ReconnectUsb().Wait();
+            await vm.ReconnectUsb();
             Assert.Equal(UsbCpuState.Disconnected, vm.CpuUsbState);
         }
     }
