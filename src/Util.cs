@@ -1,5 +1,4 @@
 using MaterialDesignThemes.Wpf;
-using Sharp.Infra.output;
 using System;
 using System.Linq;
 using System.Windows;

@@ -3,7 +3,7 @@ using Sharp.Domain.ViewModels;
 using Sharp.Infra.Common;
 using Sharp.Infra.Services.Services;
 using Sharp.Infra.View;
-using Sharp.Ui.Common.Helper;
+using static Sharp.Ui.Common.Helper;
 using Sharp.Ui.Properties;
 using System;
 using System.ComponentModel;
@@ -21,12 +21,6 @@ namespace Sharp.Ui.View
     /// </summary>
     public partial class CpuView : UserControl
     {
-        /// <summary>
-        /// Shared navigator taken from application resources; it stays null if the resource is
-        /// missing or of another type.
-        /// </summary>
-        private ContentNavigator _navigator = Application.Current.Resources["mainContent"] as ContentNavigator;
-
         private CpuViewModel _cpuVm;
         private Point startPoint;
         private int startIndex = -1;
@@ -170,8 +164,8 @@ namespace Sharp.Ui.View
             }
 
             // Empty when no file name is set or the file had no directory; the folder of the last
-            // saved path is used instead.
-            if (dlg.InitialDirectory.Length == 0)
+            // saved path is used instead, when there is one.
+            if (dlg.InitialDirectory.Length == 0 && S.LoadLastFullPath().Length > 0)
             {
                 dlg.InitialDirectory = Path.GetDirectoryName(S.LoadLastFullPath());
             }

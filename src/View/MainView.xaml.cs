@@ -1,6 +1,6 @@
 using Sharp.Domain.ViewModels;
 using Sharp.Infra.View;
-using Sharp.Ui.Common.Helper;
+using static Sharp.Ui.Common.Helper;
 using System;
 using System.Windows;
 using System.Windows.Controls;

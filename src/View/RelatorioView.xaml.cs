@@ -10,10 +10,8 @@ using Sharp.Ui.View;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.draw;
-using Sharp.Domain.DTOs;
 using Sharp.Domain.ViewModels;
 using Sharp.Domain.Factories;
-using Sharp.Domain.Entity;
 using Application = System.Windows.Application;
 using DataTable = System.Data.DataTable;
 using DataView = System.Data.DataView;
@@ -27,8 +25,6 @@ using System.Windows.Threading;
 using System.Windows.Data;
 using CurrencyTextBoxControl;
 using System.Windows.Media;
-using Sharp.Domain.Converters;
-using Sharp.Domain.ViewModels.Support;
 
 namespace Sharp.Ui.View
 {
@@ -111,7 +107,8 @@ namespace Sharp.Ui.View
         }
         private void ButtonApagarTudo_Click(object sender, RoutedEventArgs e)
         {
-
+            _cpuVm.Relatorio.Logs.Clear();
+            CollectionViewSource.GetDefaultView(lv.ItemsSource).Refresh();
         }
         private void ButtonVoltar_Click(object sender, RoutedEventArgs e)
         {
@@ -175,6 +172,7 @@ namespace Sharp.Ui.View
 
         private void SelectedDateChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            CollectionViewSource.GetDefaultView(lv.ItemsSource).Refresh();
         }
         #endregion
 
@@ -329,7 +327,7 @@ namespace Sharp.Ui.View
                 // rows shift.
                 for (int i = 0; i < itemRow.SubItems.Count - 1; i++)
                 {
-                    var corLinha = BaseColor.WHITE;
+                    var corLinha = BaseColor.White;
                     if (cont % 2 == 0)
                     {
                         corLinha = new BaseColor(230, 230, 230);
@@ -374,7 +372,7 @@ namespace Sharp.Ui.View
             {
                 for (int i = 0; i < itemRow.SubItems.Count; i++)
                 {
-                    var corLinha = BaseColor.WHITE;
+                    var corLinha = BaseColor.White;
                     if (cont % 2 == 0)
                     {
                         corLinha = new BaseColor(230, 230, 230);
@@ -410,7 +408,7 @@ namespace Sharp.Ui.View
             {
                 for (int i = 0; i < itemRow.SubItems.Count; i++)
                 {
-                    var corLinha = BaseColor.WHITE;
+                    var corLinha = BaseColor.White;
                     PdfPCell cell = new PdfPCell(new Phrase(itemRow.SubItems[i].Text));
                     cell.BackgroundColor = corLinha;
                     pdfTable.AddCell(cell);
@@ -419,6 +417,37 @@ namespace Sharp.Ui.View
             }
 
             return pdfTable;
+        }
+
+        /// <summary>
+        /// The splash screen's logo, as Base64.
+        /// </summary>
+        private static string GetLogo()
+        {
+            using (var logo = Application.GetResourceStream(new Uri("Resources/VallevanLogo.jpg", UriKind.Relative)).Stream)
+            using (var bytes = new MemoryStream())
+            {
+                logo.CopyTo(bytes);
+                return Convert.ToBase64String(bytes.ToArray());
+            }
+        }
+
+        private static Font TitleFont(float size)
+        {
+            return FontFactory.GetFont(FontFactory.HELVETICA_BOLD, size);
+        }
+
+        /// <summary>
+        /// An empty paragraph giving the given points of space.
+        /// </summary>
+        private static Paragraph BreakLine(float points)
+        {
+            return new Paragraph(points, " ");
+        }
+
+        private static void PrinterFile()
+        {
+            Process.Start(new ProcessStartInfo(filePath) { Verb = "print", UseShellExecute = true, CreateNoWindow = true });
         }
 
         #endregion

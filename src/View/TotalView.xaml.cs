@@ -1,4 +1,3 @@
-using Sharp.Domain.Enums;
 using Sharp.Domain.Models;
 using Sharp.Domain.ViewModels;
 using Sharp.Infra.View;
@@ -44,6 +43,8 @@ namespace Sharp.Ui.View
 
         private void ButtonApagarTudo_Click(object sender, RoutedEventArgs e)
         {
+            _cpuVm.Totais.Clear();
+            CollectionViewSource.GetDefaultView(lvTotais.ItemsSource).Refresh();
         }
 
         private void ButtonVoltar_Click(object sender, RoutedEventArgs e)
