@@ -132,11 +132,11 @@ namespace Sharp.Tests
             capacidade.Value = "180";
             capacidade.Value = "muito";
             volumePorKg.Value = "Sim";
-            cpu.Cadastro.Etapas[1].Nome = "Enxague";
+            cpu.Cadastro.Produtos[2].Nome = "Amaciante";
 
             Assert.Equal(180, cpu.Model.Params.Capacidade);
             Assert.True(cpu.Model.Params.VolumePorKg);
-            Assert.Equal("Enxague", cpu.Model.Etapas[1]);
+            Assert.Equal("Amaciante", cpu.Model.Produtos[2]);
             Assert.Equal("Produtos", cpu.Cadastro.SelectedItem.Category);
             cpu.Cadastro.SelectedItem = null;
             Assert.Same(cpu.Cadastro.Produtos[0], cpu.Cadastro.SelectedItem);
