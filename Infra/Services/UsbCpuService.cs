@@ -59,15 +59,12 @@ namespace Sharp.Infra.Services.Services
                 catch (Exception)
                 {
                 }
-                if (_stream == null)
-                {
-                    stream?.Dispose();
-                }
                 progress((i + 1) * 100 / ports.Length);
                 if (_stream != null)
                 {
                     return true;
                 }
+                stream?.Dispose();
             }
             return false;
         }
