@@ -98,8 +98,10 @@ namespace Sharp.Ui
       DisplayImage(msg.Type);
       // Button captions are set after DisplayButtons and always use the fixed Portuguese texts.
       InitializeButtonsText();
-      // Subscribing last means no change notification can reach a half-built window.
+      // Subscribing last means no change notification can reach a half-built window; closing the
+      // window in any way, the close button included, unsubscribes.
       msg.PropertyChanged += Msg_PropertyChanged;
+      Closed += (sender, e) => msg.PropertyChanged -= Msg_PropertyChanged;
     }
 
     internal CustomMessageBox(string message)
@@ -158,8 +160,8 @@ namespace Sharp.Ui
 
     /// <summary>
     /// Property changes may arrive from a worker thread, so every UI update is queued on the
-    /// window's dispatcher. A CurrentProgress change assumes the progress bar exists, which holds
-    /// only when MaxProgress was above zero at construction.
+    /// window's dispatcher. A CurrentProgress change is ignored when no progress bar was built,
+    /// that is when MaxProgress was not above zero at construction.
     /// </summary>
     private void Msg_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
@@ -175,7 +177,8 @@ namespace Sharp.Ui
       }
       else if(e.PropertyName == nameof(DialogViewModel.CurrentProgress))
       {
-        this.Dispatcher.BeginInvoke(new Action(() => this._progressBar.Value = this._msg.CurrentProgress));
+        if(this._progressBar != null)
+          this.Dispatcher.BeginInvoke(new Action(() => this._progressBar.Value = this._msg.CurrentProgress));
       }
     }
     /// <summary>
