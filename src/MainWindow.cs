@@ -71,9 +71,12 @@ namespace Sharp.Ui
       }
     }
 
+    /// <summary>
+    /// Ctrl+E forces a crash, to try the backup and restore path, only under a debugger.
+    /// </summary>
     private void MainWindow_KeyDown(object sender, KeyEventArgs e)
     {
-      if(e.Key == Key.E && Keyboard.IsKeyDown(Key.LeftCtrl))
+      if(e.Key == Key.E && Keyboard.IsKeyDown(Key.LeftCtrl) && System.Diagnostics.Debugger.IsAttached)
       {
         throw new Exception();
       }
