@@ -18,8 +18,8 @@ namespace Sharp.Ui.View
         public TextosView()
         {
             InitializeComponent();
-            // Grouping is applied only to the initial source. The collections assigned in
-            // OnCatChanged get no grouping from this constructor.
+            // Groups the initial source by Category; OnCatChanged does the same for the list it
+            // assigns.
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(lv.ItemsSource);
             if (view.GroupDescriptions.Count == 0)
             {
@@ -36,9 +36,6 @@ namespace Sharp.Ui.View
 
         void OnCatChanged()
         {
-            CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(lv.ItemsSource);
-
-
             // lvCat holds the strings "Produtos" and "Etapas". Any selection other than "Etapas"
             // shows Produtos. SelectedItem must be non-null here.
             if (lvCat.SelectedItem.ToString() == "Etapas")
@@ -49,10 +46,18 @@ namespace Sharp.Ui.View
             {
                 lv.ItemsSource = _cpuVm.Cadastro.Produtos;
             }
+            CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(lv.ItemsSource);
+            if (view.GroupDescriptions.Count == 0)
+            {
+                view.GroupDescriptions.Add(new PropertyGroupDescription("Category"));
+            }
 
 
-            // Selects the first row, which throws if the chosen list is empty.
-            lv.SelectedItem = lv.Items[0];
+            // Selects the first row, when the chosen list has one.
+            if (lv.Items.Count > 0)
+            {
+                lv.SelectedItem = lv.Items[0];
+            }
         }
 
         private void ButtonCat_Click(object sender, RoutedEventArgs e)
