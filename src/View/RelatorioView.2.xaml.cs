@@ -116,7 +116,7 @@ namespace Sharp.Ui.View
                 // Recipes with no run in the range still get a row with zero counts so the
                 // formulas list shows every recipe. This row has no Key, so the cost loop below
                 // skips it and its costs stay zero.
-                if (_cpuVm.Relatorio.Formulas.FirstOrDefault(x => x.Formula.Trim().Contains(receitaModel.Model.Nome.Trim())) == null)
+                if (_cpuVm.Relatorio.Formulas.FirstOrDefault(x => x.Formula.Trim() == receitaModel.Model.Nome.Trim()) == null)
                 {
                     _cpuVm.Relatorio.Formulas.Add(new FormulaDTO
                     {
