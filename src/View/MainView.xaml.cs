@@ -77,13 +77,13 @@ namespace Sharp.Ui.View
             {
                 try
                 {
-                    // Open errors are swallowed, so a file that fails to load leaves the user on
-                    // this view with no message.
+                    // A file that fails to load leaves the user on this view with the error shown.
                     _appVm.OpenCpuViewModel.Execute(selectedFileName);
                     App.SetNextView(App.View.Cpu);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    new CustomMessageBox(ex.GetBaseException().Message, "Erro", MessageBoxImage.Error).Show();
                 }
             }
         }
