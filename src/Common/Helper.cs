@@ -33,7 +33,8 @@ namespace Sharp.Ui.Common
         {
             var openFileDialog = new OpenFileDialog
             {
-                InitialDirectory = Settings.Default.lastPath,
+                // lastPath holds a full file path: the dialog starts in its folder.
+                InitialDirectory = Settings.Default.lastPath.Length > 0 ? System.IO.Path.GetDirectoryName(Settings.Default.lastPath) : "",
                 Filter = Resources.fileExtensionFilter
             };
            
