@@ -27,7 +27,7 @@ namespace Sharp.Ui
     internal ItemUiEdit[] Form { get => null; set => AutoForm.LoadControls(this.stkPanel, value); }
     internal void LoadForm(object objToEdit)
     {
-      EditorBuilder editor = new EditorBuilder(objToEdit, stkPanel);
+      new EditorBuilder(objToEdit, stkPanel);
     }
 
     internal string OkButtonText { get => this.Button_OK.Content as string; set => this.Button_OK.Content = value.TryAddKeyboardAccellerator(); }

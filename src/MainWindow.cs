@@ -148,9 +148,8 @@ namespace Sharp.Ui
       set
       {
         this.contentControl.Content = value;
-        UserControl userControl = value as UserControl;
         string title = "";
-        if (!(userControl is Ui.View.MainView))
+        if (!(value is Ui.View.MainView))
         { 
           switch (App.Vm.SelectedCpuVm.Info.SourceType)
           {

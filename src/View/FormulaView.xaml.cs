@@ -113,7 +113,7 @@ namespace Sharp.Ui.View
             if (_formulaUseCase.SelectedPasso != null)
             {
                 // The EditorBuilder constructor fills docPasso; the instance itself is not kept.
-                var eb = new EditorBuilder(_formulaUseCase.SelectedPasso, docPasso);
+                new EditorBuilder(_formulaUseCase.SelectedPasso, docPasso);
             }
         }
 

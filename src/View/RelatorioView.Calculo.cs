@@ -87,7 +87,7 @@ namespace Sharp.Ui.View
                     }
                     else
                     {
-                        formula.Executados = ++formula.Executados;
+                        formula.Executados++;
                     }
                 }
                 else if (re.Description.Contains("cancel"))
@@ -106,7 +106,7 @@ namespace Sharp.Ui.View
                     }
                     else
                     {
-                        formula.Cancelados = ++formula.Cancelados;
+                        formula.Cancelados++;
                     }
                 }
             }
@@ -307,8 +307,7 @@ namespace Sharp.Ui.View
                 {
                    "Capacidade da máquina", _cpuVm.Params.Parametros.FirstOrDefault(x => x.DisplayMember.Contains("Capacidade")).Value + " Kg"
                 };
-                var item3 = new ListViewItem();
-                 item3 = new ListViewItem(row3);
+                var item3 = new ListViewItem(row3);
                 listViewCapacidade.Items.Add(item3);
                 _cpuVm.Relatorio.Capacidade.Add(new KeyValuePair<string,string>(row3[0], row3[1]));
 
