@@ -1,6 +1,5 @@
 using Sharp.Domain.ViewModels;
 using Sharp.Infra.View;
-using Sharp.Infra.ViewModelHelpers;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -78,7 +77,6 @@ namespace Sharp.Ui.View
             _cpuVm = (DataContext as AppViewModel).SelectedCpuVm;
             // This is set only on the item selected at load time.
             _cpuVm.Cadastro.SelectedItem.RefreshEditor = LoadEditor;
-            var cad = _cpuVm.Cadastro;
 
 
             lvCat.ItemsSource = new List<string> { "Produtos", "Etapas" };
@@ -102,7 +100,7 @@ namespace Sharp.Ui.View
         {
             if (docCad != null)
             {
-                AutoForm.LoadControls(docCad, ((IPropertiesEditables)_cpuVm.Cadastro.SelectedItem).GetPropertiesEditSettings(), lv);
+                AutoForm.LoadControls(docCad, _cpuVm.Cadastro.SelectedItem.GetPropertiesEditSettings(), lv);
             }
         }
 
