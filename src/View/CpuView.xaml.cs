@@ -50,12 +50,12 @@ namespace Sharp.Ui.View
             return _cpuVm.RemoveFormula.CanExecute(item);
         }
 
-        private void ExecuteExcluirFormula(object sender)
+        private void ExecuteExcluirFormula(object item)
         {
 
             // A parameter that is not an ItemFormulasViewModel leaves this null, and the next line
             // then throws.
-            ItemFormulasViewModel selectedFormula = sender as ItemFormulasViewModel;
+            ItemFormulasViewModel selectedFormula = item as ItemFormulasViewModel;
 
             var text = "Deseja realmente excluir a fórmula " + selectedFormula.DisplayMember + "?";
             var caption = "Confirmação de exclusão de fórmula";
