@@ -282,8 +282,7 @@ namespace Sharp.Ui.View
         private PdfPTable TabelaProdutos(ListView listViewProdutos)
         {
 
-            // The table has 3 columns, matching the Colspan of 3 on the period cell below. Keep
-            // the two in step when a column is added.
+            // One column per list column; the period cell below spans them all.
             PdfPTable pdfTable = new PdfPTable(listViewProdutos.Columns.Count);
             pdfTable.HorizontalAlignment = Element.ALIGN_CENTER;
             pdfTable.DefaultCell.Padding = 3;
@@ -300,7 +299,7 @@ namespace Sharp.Ui.View
             }
             PdfPCell cell = new PdfPCell(new Phrase("Período: " + periodoConsumo));
             cell.BackgroundColor = _backgroundColor;
-            cell.Colspan = 3;
+            cell.Colspan = listViewProdutos.Columns.Count;
 
             pdfTable.AddCell(cell);
 
@@ -363,7 +362,7 @@ namespace Sharp.Ui.View
             {
                 PdfPCell cell = new PdfPCell(new Phrase(column.Text));
                 cell.HorizontalAlignment = PdfPCell.ALIGN_CENTER;
-                cell.BackgroundColor = new BaseColor(54, 170, 61);
+                cell.BackgroundColor = _backgroundColor;
                 pdfTable.AddCell(cell);
             }
 
