@@ -336,7 +336,7 @@ namespace Sharp.Ui.View
 
             // Runs after every list and report collection is filled, whether or not any list views
             // were passed in.
-            SaveProdutcValues();
+            SaveProductValues();
 
             return;
         }

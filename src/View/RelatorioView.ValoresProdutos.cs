@@ -14,10 +14,10 @@ namespace Sharp.Ui.View
         /// <summary>
         /// Writes all eight price boxes to productsValues.xml and replaces the whole file each
         /// time. Each code pairs with a box by number: txtProduto1 goes with txtQuimico1, and so on
-        /// up to 8. ReadProdutcValues matches on those exact strings, so renaming either side stops
+        /// up to 8. ReadProductValues matches on those exact strings, so renaming either side stops
         /// values from reloading.
         /// </summary>
-        private void SaveProdutcValues()
+        private void SaveProductValues()
         {
             // The relative path resolves against the process's current directory, not necessarily
             // the executable's folder. The writer creates the file or truncates an existing one.
@@ -80,7 +80,7 @@ namespace Sharp.Ui.View
             myWriter.WriteEndDocument();
             myWriter.Close();
         }
-        private void ReadProdutcValues()
+        private void ReadProductValues()
         {
             // A missing, unreadable or malformed file is ignored and the boxes keep their current
             // text. The Select is lazy, so a Produto without Codigo or Valor throws inside the
@@ -151,7 +151,7 @@ namespace Sharp.Ui.View
         /// </summary>
         private void txtQuimico_LostFocus(object sender, RoutedEventArgs e)
         {
-            SaveProdutcValues();
+            SaveProductValues();
         }
     }
 }

@@ -97,13 +97,13 @@ namespace Sharp.Ui.View
         }
         /// <summary>
         /// _cpuVm is taken from the DataContext here rather than in the constructor, and
-        /// ReadProdutcValues runs only after it is set. The DataContext must be an AppViewModel.
+        /// ReadProductValues runs only after it is set. The DataContext must be an AppViewModel.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
             _cpuVm = (DataContext as AppViewModel).SelectedCpuVm;
 
-            ReadProdutcValues();
+            ReadProductValues();
         }
         private void ButtonApagarTudo_Click(object sender, RoutedEventArgs e)
         {
